@@ -47,7 +47,8 @@ public class SacredTreeHintOnDeath : MonoBehaviour
         {
             fallbackText.gameObject.SetActive(true);
             fallbackText.text = message;
-            StartCoroutine(HideAfter(fallbackText, displayDuration));
+            // Run on the text: a coroutine started on this object stops as it is destroyed.
+            fallbackText.StartCoroutine(HideAfter(fallbackText, displayDuration));
             return;
         }
 
