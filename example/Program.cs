@@ -57,7 +57,7 @@ public static class Program
         int score = Scoring.Instance != null ? Scoring.Instance.points : 0;
         var texts = Object.FindObjectsOfType<Text>().Select(t => t.text)
             .Concat(Object.FindObjectsOfType<TextMeshProUGUI>().Select(t => t.text)).Where(t => t != "");
-        Console.WriteLine($"[{Time.time:0}s] {SceneManager.GetActiveScene().name} | health {health} | score {score} | " +
+        Console.WriteLine($"[{Time.time:0.0}s] {SceneManager.GetActiveScene().name} | health {health} | score {score} | " +
             $"enemies {Object.FindObjectsOfType<Enemy>().Length} | on screen: {string.Join(" / ", texts)}");
     }
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeInHierarchy => !destroyed && activeSelf &&
             (transform.parent == null ? !prefab : transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;

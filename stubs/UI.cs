@@ -69,7 +69,7 @@ namespace UnityEngine.UI
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft, Top, Left, Center }
+    public enum TextAlignmentOptions { TopLeft, Center }
 
     public class TextMeshProUGUI : UnityEngine.UI.Graphic
     {
