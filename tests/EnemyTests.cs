@@ -46,9 +46,15 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void EnemyBeyondChaseRangeOrOffTheGroundDoesNotMove()
+    public void EnemyOutOfReachWaitsAndOneWithoutAnimatorHitsAtOnce()
     {
-        Arena();
+        var player = Arena();
+        var plain = Engine.MakePrefab("Plain");
+        plain.AddComponent<BoxCollider>();
+        plain.AddComponent<Enemy>();
+        Object.Instantiate(plain, new Vector3(-1.5f, 0f, 0f), Quaternion.identity);
+        Engine.Frame();
+        Assert.Equal(80f, Health(player));
         var far = Spawn("Ghoul", false, new Vector3(0f, 0f, 20f));
         var flying = Spawn("Ghoul", false, new Vector3(5f, 30f, 5f));
         flying.GetComponent<Rigidbody>().useGravity = false;

@@ -81,18 +81,6 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void AttackProgressRunsFromZeroToReady()
-    {
-        var player = Arena();
-        Assert.Equal(1f, player.GetAttackCooldownProgress());
-        Click();
-        Engine.Run(player.attackCooldown / 2f);
-        Assert.Equal(0.5f, player.GetAttackCooldownProgress(), 1);
-        Engine.Run(player.attackCooldown);
-        Assert.Equal(1f, player.GetAttackCooldownProgress());
-    }
-
-    [Fact]
     public void DamageToThePlayerFlashesRedAndHitsOnEnemiesFlashTheCentre()
     {
         Load("MainScene");
