@@ -116,6 +116,11 @@ namespace UnityEngine
             Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y),
             Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z));
 
+        static void Tell(Collider self, string message, object other)
+        {
+            foreach (var m in self.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, message, other);
+        }
+
         internal static void Step(float dt)
         {
             var colliders = Engine.Live<Collider>();
@@ -156,16 +161,15 @@ namespace UnityEngine
             foreach (var (a, b) in now.Where(p => !contacts.Contains(p)).ToList())
             {
                 if (!a || !b) continue;
-                string message = a.isTrigger || b.isTrigger ? "OnTriggerEnter" : "OnCollisionEnter";
-                foreach (var (self, other) in new[] { (a, b), (b, a) })
-                    foreach (var m in self.gameObject.GetComponents<MonoBehaviour>())
-                        Engine.Send(m, message, message == "OnTriggerEnter" ? other : new Collision { collider = other });
+                bool trigger = a.isTrigger || b.isTrigger;
+                Tell(a, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? b : new Collision { collider = b });
+                Tell(b, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? a : new Collision { collider = a });
             }
             foreach (var (a, b) in contacts.Where(p => !now.Contains(p)).ToList())
                 if (a && b && (a.isTrigger || b.isTrigger))
                 {
-                    foreach (var m in a.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, "OnTriggerExit", b);
-                    foreach (var m in b.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, "OnTriggerExit", a);
+                    Tell(a, "OnTriggerExit", b);
+                    Tell(b, "OnTriggerExit", a);
                 }
             contacts.Clear();
             contacts.UnionWith(now);
