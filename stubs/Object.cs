@@ -86,12 +86,12 @@ namespace UnityEngine
         }
 
         internal Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => !(c as Component).destroyed);
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+        public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>()
         {
-            var list = components.OfType<T>().Where(c => !(c as Component).destroyed).ToList();
+            var list = GetComponents<T>().ToList();
             foreach (var child in transform.children)
                 if (child.gameObject.activeSelf) list.AddRange(child.gameObject.GetComponentsInChildren<T>());
             return list.ToArray();
