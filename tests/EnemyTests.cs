@@ -38,6 +38,16 @@ public class EnemyTests : GameTest
             Engine.Run(enemy.attackCooldown);
             Assert.Equal(60f, Health(player));
             Assert.Equal("Attack_Bite", clips[baseClip].name);
+
+            enemy.meleeAttackDelay = 1.2f; // the default, longer than the cooldown
+            Engine.Run(2f);
+            Assert.Equal(40f, Health(player));
+            player.transform.position = enemy.transform.position + new Vector3(0f, 0f, -10f);
+            Engine.Frame();
+            Assert.True(animator.GetBool("IsChasing"));
+            player.transform.position = new Vector3(0f, 0f, -40f);
+            Engine.Frame();
+            Assert.False(animator.GetBool("IsChasing"));
         }
         finally
         {
@@ -116,8 +126,9 @@ public class EnemyTests : GameTest
         var enemy = Spawn("Ghoul", false, new Vector3(20f, 0f, 20f)).GetComponent<DamageableSimple>();
         float damaged = 0f;
         DamageableSimple died = null;
+        int deaths = 0;
         Action<DamageableSimple, float> onDamaged = (d, amount) => damaged += amount;
-        Action<DamageableSimple> onDied = d => died = d;
+        Action<DamageableSimple> onDied = d => { died = d; deaths++; };
         DamageableSimple.OnAnyDamaged += onDamaged;
         DamageableSimple.OnAnyDied += onDied;
         try
@@ -128,6 +139,8 @@ public class EnemyTests : GameTest
             enemy.ApplyDamage(60f);
             Assert.Equal(100f, damaged);
             Assert.Same(enemy, died);
+            enemy.ApplyDamage(10f);
+            Assert.Equal(1, deaths);
             Assert.Equal("Score: 100", Find<UnityEngine.UI.Text>("ScoreText").text);
             Engine.Frame();
             Assert.False(enemy);

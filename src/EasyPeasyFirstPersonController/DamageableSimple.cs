@@ -57,6 +57,8 @@ namespace EasyPeasyFirstPersonController
         Camera cam;
         private float currentScale = 1f; // Current interpolated scale value
         private float currentAlpha = 1f; // Current interpolated alpha value
+        // Set by Die. Destroy is deferred, so a later hit in the same frame must not die again.
+        private bool dead;
 
         // Reset values when added in editor
         void Reset()
@@ -121,7 +123,7 @@ namespace EasyPeasyFirstPersonController
 
             // Listener exceptions above are swallowed, so a failing handler never skips this death
             // check.
-            if (currentHealth <= 0f)
+            if (currentHealth <= 0f && !dead)
             {
                 Die();
             }
@@ -133,6 +135,7 @@ namespace EasyPeasyFirstPersonController
         /// </summary>
         void Die()
         {
+            dead = true;
             // award points if this object is an Enemy to match Scoring rules
             var enemy = GetComponent<Enemy>();
             if (enemy != null)

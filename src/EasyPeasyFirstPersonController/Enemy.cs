@@ -54,8 +54,8 @@ namespace EasyPeasyFirstPersonController
         [Header("Timing")]
         [Tooltip("Delay in seconds from when the attack animation is triggered to when melee damage is applied")]
         public float meleeAttackDelay = 1.2f;
-        private bool meleeAttackScheduled = false;
-        private Coroutine meleeAttackCoroutine;
+        // Delayed hits still pending; more than one when attackCooldown is shorter than meleeAttackDelay.
+        private int meleeAttacksScheduled = 0;
 
         // Optional global event when an enemy triggers its attack animation/action
         public static System.Action<Enemy> OnAttackAnimation;
@@ -179,6 +179,12 @@ namespace EasyPeasyFirstPersonController
             // Rotate towards target when within chase range
             Vector3 toTarget = target.position - transform.position;
             toTarget.y = 0f;
+
+            // Update chase animation state
+            if (animator != null)
+            {
+                animator.SetBool("IsChasing", distance <= chaseRange && distance > attackRange);
+            }
             
             // Always face the target when in range
             if (distance <= chaseRange && toTarget.sqrMagnitude > 0.001f)
@@ -192,12 +198,6 @@ namespace EasyPeasyFirstPersonController
                 // The step is in degrees; at rotateSpeed 10 and 60 fps this allows 10 degrees per
                 // frame, 20 within 1.5 times attack range.
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRot, rotSpeed * Time.deltaTime * 60f);
-                
-                // Update chase animation state
-                if (animator != null)
-                {
-                    animator.SetBool("IsChasing", distance <= chaseRange && distance > attackRange);
-                }
                 
                 // Move towards player if outside attack range
                 if (distance > attackRange)
@@ -258,10 +258,9 @@ namespace EasyPeasyFirstPersonController
                     {
                         ChooseNextAttackClip();
                         animator.SetTrigger("Attack");
-                        // Cancelling an earlier coroutine leaves meleeAttackScheduled true,
-                        // because the new coroutine sets it again at once.
-                        if (meleeAttackCoroutine != null) StopCoroutine(meleeAttackCoroutine);
-                        meleeAttackCoroutine = StartCoroutine(DelayedMeleeAttack());
+                        // An earlier delayed hit still pending is left to land, so with a cooldown
+                        // shorter than meleeAttackDelay every attack still deals its damage.
+                        StartCoroutine(DelayedMeleeAttack());
                     }
                     else
                     {
@@ -316,7 +315,7 @@ namespace EasyPeasyFirstPersonController
         public void AnimationEvent_DoMeleeAttack()
         {
             // If the Animator already triggered a scheduled attack, skip this event
-            if (meleeAttackScheduled) return;
+            if (meleeAttacksScheduled > 0) return;
 
             // Runs only when no delayed attack is pending, so a clip with this event and the timed
             // coroutine never both deal damage.
@@ -326,7 +325,7 @@ namespace EasyPeasyFirstPersonController
 
         private IEnumerator DelayedMeleeAttack()
         {
-            meleeAttackScheduled = true;
+            meleeAttacksScheduled++;
             float remaining = meleeAttackDelay;
             while (remaining > 0f)
             {
@@ -337,8 +336,7 @@ namespace EasyPeasyFirstPersonController
             }
             DoMeleeAttack();
             try { OnAttackAnimation?.Invoke(this); } catch { }
-            meleeAttackScheduled = false;
-            meleeAttackCoroutine = null;
+            meleeAttacksScheduled--;
         }
 
         public void FireArrow()
