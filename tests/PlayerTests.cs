@@ -123,6 +123,15 @@ public class PlayerTests : GameTest
         Engine.Run(0.15f);
         Assert.Equal(rest.y, right.rectTransform.anchoredPosition.y);
         Assert.Same(sprite, right.sprite);
+
+        Object.FindObjectOfType<HandUI>().attackAnimDuration = 1f;
+        Engine.Run(0.3f);
+        Click();
+        Engine.Run(0.55f);
+        Click();
+        Engine.Run(1.1f);
+        Assert.Equal(rest.y, right.rectTransform.anchoredPosition.y);
+        Assert.Same(sprite, right.sprite);
     }
 
     [Fact]
@@ -138,6 +147,9 @@ public class PlayerTests : GameTest
         Engine.Run(0.3f);
         Assert.Equal(1f, ring.fillAmount);
         Assert.Equal(1f, dot.color.a);
+
+        Load("MainScene");
+        Assert.Single(Object.FindObjectsOfType<Canvas>(), c => c.name == "AttackCooldown_Canvas");
     }
 
     [Fact]

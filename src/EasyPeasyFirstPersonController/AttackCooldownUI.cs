@@ -66,8 +66,9 @@ namespace EasyPeasyFirstPersonController
         void CreateRuntimeUI()
         {
             GameObject canvasGO = new GameObject("AttackCooldown_Canvas");
-            // The canvas persists across scene loads, apart from this component's object.
-            DontDestroyOnLoad(canvasGO);
+            // The canvas lives under this component's object, so a scene load takes both away
+            // and the next scene's reticle is the only one.
+            canvasGO.transform.SetParent(transform, false);
             Canvas c = canvasGO.AddComponent<Canvas>();
             c.renderMode = RenderMode.ScreenSpaceOverlay;
             // This is below EnemyHealthCanvas at 5000, so wound markers draw over the reticle.

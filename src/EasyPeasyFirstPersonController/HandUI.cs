@@ -30,6 +30,7 @@ namespace EasyPeasyFirstPersonController{
         private Image rightHand;
         private Coroutine animCoroutine;
         private Sprite rightOriginalSprite;
+        private Vector2 rightRestPosition;
 
         void Awake()
         {
@@ -106,22 +107,25 @@ namespace EasyPeasyFirstPersonController{
 
         /// <summary>
         /// Restarting stops the running swing first, so two coroutines never move the hand at once.
+        /// The rest position and sprite are read only when no swing is running, so a mid-swing
+        /// restart keeps them instead of the raised position and a frame sprite.
         /// </summary>
         void PlayAttackAnim()
         {
             if (animCoroutine != null) StopCoroutine(animCoroutine);
+            else
+            {
+                rightRestPosition = rightHand.rectTransform.anchoredPosition;
+                // cache original sprite so we can restore it after playing frames
+                rightOriginalSprite = rightHand.sprite;
+            }
             animCoroutine = StartCoroutine(DoAttackAnim());
         }
 
         IEnumerator DoAttackAnim(){
             float t = 0f;
-            // The start position is read when the swing begins; since any earlier swing is stopped
-            // before the reset runs, a mid-swing restart takes the raised position as its new
-            // base.
-            Vector2 rrt = rightHand.rectTransform.anchoredPosition;
+            Vector2 rrt = rightRestPosition;
 
-            // cache original sprite so we can restore it after playing frames
-            rightOriginalSprite = rightHand.sprite;
             int frameCount = handFrames != null ? handFrames.Length : 0;
 
             while (t < attackAnimDuration)
