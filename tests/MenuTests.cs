@@ -56,11 +56,15 @@ public class MenuTests : GameTest
 
         Load("MainScene");
         Time.timeScale = 0f;
-        Engine.Run(music.crossfadeDuration - 0.1f);
+        Engine.Run(music.crossfadeDuration / 4f);
         Assert.Equal("menu_music", source.clip.name);
-        Engine.Run(0.2f);
+        Assert.InRange(source.volume, 0.3f, 0.4f);
+        Engine.Run(music.crossfadeDuration / 2f);
         Assert.Equal("game_music", source.clip.name);
-        Assert.Contains("[Audio] game_music volume 0.7 pitch 1 2D", Log.ToString());
+        Assert.InRange(source.volume, 0.3f, 0.4f);
+        Assert.Contains("[Audio] game_music volume 0 pitch 1 2D", Log.ToString());
+        Engine.Run(music.crossfadeDuration / 4f + 0.1f);
+        Assert.Equal(0.7f, source.volume, 3);
 
         Time.timeScale = 1f;
         Load("MenuScene");

@@ -93,8 +93,23 @@ namespace EasyPeasyFirstPersonController
                 }
                 else
                 {
-                    // Still fading
+                    // Still fading. A change of track fades the old clip out over the first half,
+                    // then starts the new one and fades it in over the second.
                     float progress = 1f - (fadeTimer / crossfadeDuration);
+                    if (audioSource.clip != targetClip && progress < 0.5f)
+                    {
+                        audioSource.volume = Mathf.Lerp(startVolume, 0f, progress * 2f);
+                        return;
+                    }
+                    if (audioSource.clip != targetClip)
+                    {
+                        audioSource.clip = targetClip;
+                        audioSource.volume = 0f;
+                        if (targetClip != null) audioSource.Play();
+                        // From -targetVolume the lerp below is silent at half way and reaches
+                        // targetVolume at the end.
+                        startVolume = -targetVolume;
+                    }
                     audioSource.volume = Mathf.Lerp(startVolume, targetVolume, progress);
                 }
             }
@@ -165,8 +180,9 @@ namespace EasyPeasyFirstPersonController
             }
             else
             {
-                // Keeping the current clip makes the fade a volume change only.
-                targetClip = audioSource.clip;
+                // Keeping the current clip, or the track a running fade is heading for, makes the
+                // fade a volume change only.
+                if (fadeTimer <= 0f) targetClip = audioSource.clip;
                 fadeTimer = crossfadeDuration;
                 startVolume = audioSource.volume;
                 targetVolume = volume;
