@@ -80,8 +80,6 @@ public static class GameScenes
         advanced.area.center = new Vector3(0f, 1f, 0f);
         advanced.area.size = new Vector3(20f, 2f, 10f);
         advanced.maxEnemies = 4;
-        // The ground is not counted as blocking, or every point on it would be refused.
-        advanced.blockingLayers = ~(1 << GroundLayer);
     }
 
     public static GameObject Player()

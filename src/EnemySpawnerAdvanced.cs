@@ -139,9 +139,11 @@ public class EnemySpawnerAdvanced : MonoBehaviour
                 if (minSpacing > 0f)
                 {
                     // Any non-trigger collider in blockingLayers within minSpacing of the point
-                    // rejects it.
+                    // rejects it, apart from the static ground the ray just hit; a body such as
+                    // another enemy still does.
+                    Collider ground = hit.rigidbody == null ? hit.collider : null;
                     var hits = Physics.OverlapSphere(candidate, minSpacing, blockingLayers, QueryTriggerInteraction.Ignore);
-                    if (hits != null && hits.Length > 0) continue; // zkus jiný bod
+                    if (hits != null && System.Array.Exists(hits, c => c != ground)) continue; // zkus jiný bod
                 }
 
                 pos = candidate;

@@ -19,7 +19,6 @@ public class SpawnerTests : GameTest
             spawner.enemyTypeA = GameScenes.EnemyPrefab("Ghost", false);
             spawner.enemyTypeB = GameScenes.EnemyPrefab("Archer", true);
             spawner.spawnInterval = 0.5f;
-            spawner.blockingLayers = ~(1 << GameScenes.GroundLayer);
             spawner.area = spawner.gameObject.AddComponent<BoxCollider>();
             spawner.area.isTrigger = true;
             spawner.area.size = new Vector3(10f, 4f, 10f);
@@ -82,7 +81,7 @@ public class SpawnerTests : GameTest
     [Fact]
     public void AdvancedSpawnerSkipsCrowdedPointsAndStopsWithoutPrefabs()
     {
-        Advanced(s => { });
+        Advanced(s => s.groundMask = 1 << GameScenes.GroundLayer);
         Engine.Run(0.1f);
         Assert.Single(Enemies());
         var rock = new GameObject("Rock");
