@@ -51,6 +51,7 @@ public class ScoreAndDeathTests : GameTest
         player.GetComponent<DamageableSimple>().ApplyDamage(1000f);
         Engine.Frame();
         Assert.Equal("You Died", Find<Text>("DeathText").text);
+        var canvas = GameObject.Find("DeathScreen_Canvas");
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Cursor.visible);
@@ -62,5 +63,10 @@ public class ScoreAndDeathTests : GameTest
         Engine.Frame();
         Assert.Equal("MainScene", Engine.ActiveScene);
         Assert.Equal(100f, GameObject.FindWithTag("Player").GetComponent<DamageableSimple>().currentHealth);
+
+        GameObject.FindWithTag("Player").GetComponent<DamageableSimple>().ApplyDamage(1000f);
+        Engine.Frame();
+        Assert.True(canvas.activeSelf);
+        Assert.Single(Object.FindObjectsOfType<Image>(), i => i.name == "DeathPanel");
     }
 }

@@ -23,6 +23,8 @@ namespace EasyPeasyFirstPersonController
         private Canvas canvas;
         private GameObject panelGO;
         private GameObject buttonGO;
+        // The canvas outlives the scene, and Hide leaves it inactive where a name lookup misses it.
+        private static GameObject keptCanvasGO;
 
         /// <summary>
         /// Builds the overlay once, up front, and leaves it inactive, so Show only has to switch it
@@ -46,6 +48,13 @@ namespace EasyPeasyFirstPersonController
             try { DamageableSimple.OnAnyDied -= OnAnyDied; } catch { }
         }
 
+        private void OnDestroy()
+        {
+            // The panel and its button belong to this instance; the kept canvas gets a new one
+            // from the next scene's DeathScreen.
+            if (panelGO != null) Destroy(panelGO);
+        }
+
         private void OnAnyDied(DamageableSimple ds)
         {
             // Any damageable dying raises this event, so enemy deaths pass through here too and
@@ -59,9 +68,9 @@ namespace EasyPeasyFirstPersonController
         private void CreateRuntimeUI()
         {
             // Reuse existing runtime canvas if present (prevents duplicate canvases across scenes)
-            GameObject existing = GameObject.Find("DeathScreen_Canvas");
+            GameObject existing = keptCanvasGO != null ? keptCanvasGO : GameObject.Find("DeathScreen_Canvas");
             // The canvas is kept alive by DontDestroyOnLoad, so after a Restart the new scene's
-            // DeathScreen finds the old one by name instead of creating a second.
+            // DeathScreen finds the old one instead of creating a second.
             if (existing != null)
             {
                 canvasGO = existing;
@@ -74,6 +83,7 @@ namespace EasyPeasyFirstPersonController
             {
                 canvasGO = new GameObject("DeathScreen_Canvas");
                 DontDestroyOnLoad(canvasGO);
+                keptCanvasGO = canvasGO;
                 canvas = canvasGO.AddComponent<Canvas>();
                 canvas.renderMode = RenderMode.ScreenSpaceOverlay;
                 canvas.overrideSorting = true;
