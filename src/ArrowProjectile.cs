@@ -14,6 +14,8 @@ public class ArrowProjectile : MonoBehaviour
 
     public TrailRenderer trail; // volitelný trail efekt
     private Rigidbody rb;
+    // Shared by every arrow built without a trail, so destroyed arrows leave no material behind.
+    private static Material trailMaterial;
 
     public void Launch(Vector3 direction)
     {
@@ -69,8 +71,8 @@ public class ArrowProjectile : MonoBehaviour
             trail.time = 0.3f;
             trail.startWidth = 0.1f;
             trail.endWidth = 0.01f;
-            // Each arrow without a trail creates its own material instance.
-            trail.material = new Material(Shader.Find("Sprites/Default"));
+            if (trailMaterial == null) trailMaterial = new Material(Shader.Find("Sprites/Default"));
+            trail.material = trailMaterial;
             trail.startColor = Color.white;
             trail.endColor = Color.clear;
         }
