@@ -124,7 +124,6 @@ namespace EasyPeasyFirstPersonController{
 
         IEnumerator DoAttackAnim(){
             float t = 0f;
-            Vector2 rrt = rightRestPosition;
 
             int frameCount = handFrames != null ? handFrames.Length : 0;
 
@@ -135,7 +134,7 @@ namespace EasyPeasyFirstPersonController{
                 // out and returns in one arc.
                 float p = Mathf.Sin((t / attackAnimDuration) * Mathf.PI);
                 float r = Mathf.Lerp(0f, attackMove, p);
-                rightHand.rectTransform.anchoredPosition = rrt + new Vector2(0, r);
+                rightHand.rectTransform.anchoredPosition = rightRestPosition + new Vector2(0, r);
                 // Scale peaks at 1.12 at mid-swing.
                 float s = 1f + 0.12f * p;
                 rightHand.rectTransform.localScale = new Vector3(s,s,1);
@@ -154,7 +153,7 @@ namespace EasyPeasyFirstPersonController{
             }
 
             // restore positions and original sprite
-            rightHand.rectTransform.anchoredPosition = rrt;
+            rightHand.rectTransform.anchoredPosition = rightRestPosition;
             rightHand.rectTransform.localScale = Vector3.one;
             // The sprite is only put back when frames were played, so a swing without frames
             // leaves the sprite untouched.
