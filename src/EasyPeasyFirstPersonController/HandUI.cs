@@ -170,15 +170,15 @@ namespace EasyPeasyFirstPersonController{
         {
             var tex = new Texture2D(pixels, pixels, TextureFormat.RGBA32, false);
             var cols = new Color32[pixels*pixels];
-            float cx = pixels*0.45f; float rx = pixels*0.5f; float ry = pixels*0.6f;
+            float radius = pixels*0.45f; float cx = pixels*0.5f; float cy = pixels*0.6f;
             for (int y=0;y<pixels;y++)
             {
                 for (int x=0;x<pixels;x++)
                 {
-                    float dx = x - rx; float dy = y - ry;
+                    float dx = x - cx; float dy = y - cy;
                     float d = Mathf.Sqrt(dx*dx+dy*dy);
                     int idx = y*pixels + x;
-                    if (d <= cx) cols[idx] = new Color32(200,180,160,255); else cols[idx] = new Color32(0,0,0,0);
+                    if (d <= radius) cols[idx] = new Color32(200,180,160,255); else cols[idx] = new Color32(0,0,0,0);
                 }
             }
             tex.SetPixels32(cols); tex.Apply(); tex.filterMode = FilterMode.Bilinear;
