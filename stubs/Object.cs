@@ -134,8 +134,8 @@ namespace UnityEngine
             set
             {
                 on = value;
-                if (!value && isOn) { isOn = false; Engine.Send(this, "OnDisable"); }
-                else if (value && this is MonoBehaviour b) Engine.WakeOne(b);
+                if (!value) Engine.TurnOff(this);
+                else if (this is MonoBehaviour b) Engine.WakeOne(b);
             }
         }
     }
