@@ -53,7 +53,7 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Rigidbody rigidbody => collider != null ? collider.GetComponentInParent<Rigidbody>() : null;
+        public Rigidbody rigidbody => collider != null ? collider.body : null;
     }
 
     public static class Physics
